@@ -68,8 +68,7 @@ namespace WELVANO
 		[MonoPInvokeCallback(typeof(LuaCSFunction))]
 		static int get_IsAlive(IntPtr L)
 		{
-			object obj = ULUABase.LuaScriptMgr.GetLuaObject(L, 1);
-			WeakReference o = (WeakReference)obj;
+			WeakReference o = (WeakReference)ULUABase.LuaScriptMgr.GetLuaObject(L, 1);
 			
 			// luaL_error does not return here, so o.IsAlive below runs only with a non-null
 			// reference. A table at index 1 is reported as an unknown member, anything else as
@@ -95,8 +94,7 @@ namespace WELVANO
 		[MonoPInvokeCallback(typeof(LuaCSFunction))]
 		static int get_Target(IntPtr L)
 		{
-			object obj = ULUABase.LuaScriptMgr.GetLuaObject(L, 1);
-			WeakReference o = (WeakReference)obj;
+			WeakReference o = (WeakReference)ULUABase.LuaScriptMgr.GetLuaObject(L, 1);
 			
 			// Same nil handling as get_IsAlive. Only the member name in the message differs.
 			if (o == null)
@@ -122,8 +120,7 @@ namespace WELVANO
 		[MonoPInvokeCallback(typeof(LuaCSFunction))]
 		static int get_TrackResurrection(IntPtr L)
 		{
-			object obj = ULUABase.LuaScriptMgr.GetLuaObject(L, 1);
-			WeakReference o = (WeakReference)obj;
+			WeakReference o = (WeakReference)ULUABase.LuaScriptMgr.GetLuaObject(L, 1);
 			
 			if (o == null)
 			{
@@ -146,8 +143,7 @@ namespace WELVANO
 		[MonoPInvokeCallback(typeof(LuaCSFunction))]
 		static int set_Target(IntPtr L)
 		{
-			object obj = ULUABase.LuaScriptMgr.GetLuaObject(L, 1);
-			WeakReference o = (WeakReference)obj;
+			WeakReference o = (WeakReference)ULUABase.LuaScriptMgr.GetLuaObject(L, 1);
 			
 			if (o == null)
 			{
