@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using UnityEngine;
 using LuaInterface;
-using WELVANO;
         
 namespace WELVANO
 {
@@ -30,8 +29,8 @@ namespace WELVANO
 			ULUABase.LuaScriptMgr.RegisterLib(L, "System.WeakReference", typeof(WeakReference), regs, fields, typeof(object));
 		}
 		
-		[MonoPInvokeCallbackAttribute(typeof(LuaCSFunction))]
-		static int _CreateWeakReference(System.IntPtr L)
+		[MonoPInvokeCallback(typeof(LuaCSFunction))]
+		static int _CreateWeakReference(IntPtr L)
 		{
 			int count = LuaDLL.lua_gettop(L);
 
